@@ -221,7 +221,7 @@ namespace PriviZo.Functions.Record
 
             this.lvVoiceMemos.Columns["createtime"].Text = this.ndResource.Language.GetString("Record.Columns.CreateTime");
             this.lvVoiceMemos.Columns["duration"].Text = this.ndResource.Language.GetString("Record.Columns.Duration");
-            this.lvSpeakEasy.Columns["filesize"].Text = this.ndResource.Language.GetString("Record.Columns.FileSize");
+            this.lvVoiceMemos.Columns["filesize"].Text = this.ndResource.Language.GetString("Record.Columns.FileSize");
             this.lvVoiceMemos.Columns["category"].Text = this.ndResource.Language.GetString("Record.Columns.Category");
 
             this.lvSpeakEasy.Columns["name"].Text = this.ndResource.Language.GetString("Record.Columns.Name");
