@@ -2026,7 +2026,7 @@ namespace PriviZo.Functions.Record
         /// <param name="e"></param>
         private void lvVoiceMemos_ColumnClick(object sender, ColumnClickEventArgs e)
         {
-            if (e.Column == 1)
+            if (e.Column == 2)
             {
                 int columnIndex = e.Column;
                 ListView updownTemplate = (ListView)sender;

@@ -93,7 +93,7 @@ namespace PriviZo.Functions.Record.Tests
         }
 
         /// <summary>
-        /// Selects the rows at the indexes and double-clicks the first, as a user does.
+        /// Selects the rows at the indexes with the mouse.
         /// </summary>
         public void Select(ListView list, params int[] rows)
         {
@@ -101,6 +101,8 @@ namespace PriviZo.Functions.Record.Tests
             {
                 item.Selected = rows.Contains(item.Index);
             }
+
+            Raise(list, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
         }
 
         public void DoubleClick(ListView list, int row)
@@ -182,6 +184,31 @@ namespace PriviZo.Functions.Record.Tests
                 {
                     button.PerformClick();
                     return true;
+                }
+            }
+
+            return false;
+        }
+
+        public static bool Click(Button button)
+        {
+            button.PerformClick();
+            return true;
+        }
+
+        /// <summary>
+        /// Chooses the folder in an open folder dialog and presses OK; false where there is none.
+        /// </summary>
+        public static bool ChooseFolder(string path)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                TreeView tree = All(form).OfType<TreeView>().FirstOrDefault();
+                if (tree != null && tree.Visible)
+                {
+                    FieldInfo dialog = tree.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).First(f => f.FieldType == typeof(FolderBrowserDialog));
+                    ((FolderBrowserDialog)dialog.GetValue(tree)).SelectedPath = path;
+                    return Click("OK");
                 }
             }
 
