@@ -61,7 +61,19 @@ namespace PriviZo.Windows.Controls
         public bool InfoPanelVisible
         {
             get { return this.infoPanelVisible; }
-            set { this.infoPanelVisible = value; this.PerformLayout(); this.Refresh(); }
+            set
+            {
+                this.infoPanelVisible = value;
+                this.PerformLayout();
+                this.Refresh();
+                if (value)
+                {
+                    // Takes the mouse from the control that started the work (a list still holds it
+                    // inside its double-click), so the panel's buttons can be clicked meanwhile.
+                    this.Capture = true;
+                    this.Capture = false;
+                }
+            }
         }
 
         public string ndInfoTitle
