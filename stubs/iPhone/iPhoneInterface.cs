@@ -45,8 +45,6 @@ namespace PriviZo.Mobile.iPhone
     /// </summary>
     public class DataTransferCompletedEventArgs : EventArgs
     {
-        public string PhonePath { get; set; }
-        public bool Cancelled { get; set; }
     }
 
     /// <summary>
@@ -242,7 +240,7 @@ namespace PriviZo.Mobile.iPhone
 
             if (completed != null)
             {
-                completed(new DataTransferCompletedEventArgs { PhonePath = phonePath, Cancelled = cancel });
+                completed(new DataTransferCompletedEventArgs());
             }
 
             return !cancel;
