@@ -22,7 +22,6 @@ namespace PriviZo.Functions.Record.Tests
         public const string MemoFolder = "/var/mobile/Media/Recordings/";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         public readonly CommonPath Paths = new CommonPath();
-        public iPhoneInterface Phone;
         public RecordForm Form;
 
         public string Local(string phonePath)
@@ -70,8 +69,8 @@ namespace PriviZo.Functions.Record.Tests
         /// </summary>
         public RecordForm Open(int versionNumber = 400)
         {
-            this.Phone = new iPhoneInterface(this.Root) { VersionNumber = versionNumber };
-            this.Form = new RecordForm(this.Phone, new ResourceInterface(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.txt")));
+            iPhoneInterface phone = new iPhoneInterface(this.Root) { VersionNumber = versionNumber };
+            this.Form = new RecordForm(phone, new ResourceInterface(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.txt")));
             this.Form.Show();
             Application.DoEvents();
             return this.Form;
