@@ -462,7 +462,7 @@ namespace PriviZo.Functions.Record
                 return;
             }
 
-            // Any failure ends loading silently, keeping whatever was read before it.
+            // Any failure ends loading, keeping whatever was read before it, and is told.
             try
             {
                 // Recordings downloaded for playback go to this folder, so it must exist first.
@@ -541,8 +541,9 @@ namespace PriviZo.Functions.Record
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, this.ndResource.Language.GetString("Common.Message.Info"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         /// <summary>
@@ -721,9 +722,15 @@ namespace PriviZo.Functions.Record
                         speakEasys.Add(speakEasy);
                     }
                 }
+                else
+                {
+                    // The database could not be read; msg holds why.
+                    MessageBox.Show(msg, this.ndResource.Language.GetString("Common.Message.Info"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, this.ndResource.Language.GetString("Common.Message.Info"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -800,8 +807,11 @@ namespace PriviZo.Functions.Record
                     return p2.CreateDate.CompareTo(p1.CreateDate);
                 });
             }
-            catch
+            catch (Exception ex)
             {
+                // Where the database could not be read, the list is still null here and msg
+                // holds why.
+                MessageBox.Show(string.IsNullOrEmpty(msg) ? ex.Message : msg, this.ndResource.Language.GetString("Common.Message.Info"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -1306,8 +1316,8 @@ namespace PriviZo.Functions.Record
                         try
                         {
                             // File.Move fails when the target exists, so a file the user agreed to
-                            // overwrite is deleted first. Errors here are swallowed and the item
-                            // still counts as exported.
+                            // overwrite is deleted first. On an error the temp file goes with the
+                            // skipped ones below, so it is removed and not counted as exported.
                             if (File.Exists(saveFilePathList[i]))
                             {
                                 File.Delete(saveFilePathList[i]);
@@ -1317,6 +1327,7 @@ namespace PriviZo.Functions.Record
                         }
                         catch
                         {
+                            this.downProcessForm.HtSkipFiles[filetempPath] = saveFilePathList[i];
                         }
                     }
                 }
@@ -2093,16 +2104,20 @@ namespace PriviZo.Functions.Record
         private long GetCompareFileSize(string size)
         {
             long tempSize = 0;
-            // Val reads the leading number and the cast drops the fraction before the multiply, so
-            // "1.5 MB" counts as 1048576, the same as "1 MB". Text with none of the units compares
-            // as 0.
+            // Val reads the leading number, which is multiplied before the cast, so "1.5 MB" counts
+            // as 1572864. A missing size, or text with none of the units, compares as 0.
+            if (size == null)
+            {
+                return tempSize;
+            }
+
             if (size.ToLower().Contains("kb"))
             {
-                tempSize = (long)Microsoft.VisualBasic.Conversion.Val(size) * 1024;
+                tempSize = (long)(Microsoft.VisualBasic.Conversion.Val(size) * 1024);
             }
             else if (size.ToLower().Contains("mb"))
             {
-                tempSize = (long)Microsoft.VisualBasic.Conversion.Val(size) * 1024 * 1024;
+                tempSize = (long)(Microsoft.VisualBasic.Conversion.Val(size) * 1024 * 1024);
             }
             else if (size.ToLower().Contains("bytes"))
             {
@@ -2110,7 +2125,7 @@ namespace PriviZo.Functions.Record
             }
             else if (size.ToLower().Contains("gb"))
             {
-                tempSize = (long)Microsoft.VisualBasic.Conversion.Val(size) * 1024 * 1024 * 1024;
+                tempSize = (long)(Microsoft.VisualBasic.Conversion.Val(size) * 1024 * 1024 * 1024);
             }
             return tempSize;
         }
