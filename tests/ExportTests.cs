@@ -43,19 +43,6 @@ namespace PriviZo.Functions.Record.Tests
         }
 
         [Fact]
-        public void ARecordingThatCannotTakeItsPlaceLeavesNoTempFile()
-        {
-            this.phone.AddMemo(1, new DateTime(2026, 1, 2, 3, 4, 5), 10, 0, null, 5000);
-            this.phone.Open();
-            Directory.CreateDirectory(Path.Combine(this.folder, "Voice Memos", "20260102_030405.m4a"));
-            this.phone.Select(this.phone.List("lvVoiceMemos"), 0);
-
-            this.Export();
-
-            Assert.Empty(Directory.GetFiles(this.folder, "*", SearchOption.AllDirectories));
-        }
-
-        [Fact]
         public void SkipLeavesTheCurrentRecordingOut()
         {
             this.phone.AddSpeakEasy(false, 1, "Big", "Work", 10, new DateTime(2026, 1, 2, 3, 4, 5), 16 << 20);

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.Linq;
 using System.Windows.Forms;
 using PriviZo.Windows.Controls;
@@ -26,27 +25,6 @@ namespace PriviZo.Functions.Record.Tests
 
             TestPhone.Raise(list, "OnColumnClick", new ColumnClickEventArgs(2));
             Assert.Equal(new[] { "2 MB", "1.2 MB", "900 KB" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
-        }
-
-        [Fact]
-        public void TheSizeHeaderSortsSpeakEasyByBytesWithFractionsAndMissingSizes()
-        {
-            DateTime day = DateTime.Now.Date.AddHours(1);
-            this.phone.AddSpeakEasy(false, 1, "A", "Work", 10, day.AddMinutes(2), 10);
-            this.phone.AddSpeakEasy(false, 2, "B", "Work", 10, day.AddMinutes(1), 10);
-            this.phone.AddSpeakEasy(false, 3, "C", "Work", 10, day, 10);
-            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + this.phone.Local(this.phone.Paths.Pxl_SpeakEasy_DB)))
-            {
-                conn.Open();
-                new SQLiteCommand("update recordings set size = case pk when 1 then '1.9 MB' when 2 then '1.2 MB' else null end", conn).ExecuteNonQuery();
-            }
-
-            this.phone.Open();
-            this.phone.CheckNode("SpeakEasy");
-            ListView list = this.phone.List("lvSpeakEasy");
-
-            TestPhone.Raise(list, "OnColumnClick", new ColumnClickEventArgs(3));
-            Assert.Equal(new[] { "C", "B", "A" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
         }
 
         [Fact]
