@@ -116,7 +116,7 @@ namespace PriviZo.Functions.Record
 
             Common2.WaitSeconds(1);
             // The tree is built before LoadPhoneData, which may check its SpeakEasy node.
-            this.InitLeftThree();
+            this.InitLeftTree();
 
             rightClickMenu.Items.Clear();
 
@@ -244,7 +244,7 @@ namespace PriviZo.Functions.Record
             this.lvSpeakEasy.Groups["thisMonth"].Header = this.ndResource.Language.GetString("Record.Groups.ThisMonth");
             this.lvSpeakEasy.Groups["lastMonth"].Header = this.ndResource.Language.GetString("Record.Groups.LastMonth");
 
-            // The node keys come from InitLeftThree.
+            // The node keys come from InitLeftTree.
             this.ndLeftTree.Nodes["Recorder"].Text = this.ndResource.Language.GetString("Record.TreeNode.Root");
             this.ndLeftTree.Nodes["Recorder"].ChildNodes["VoiceMemos"].Text = this.ndResource.Language.GetString("Record.TreeNode.VoiceMemos");
             this.ndLeftTree.Nodes["Recorder"].ChildNodes["SpeakEasy"].Text = this.ndResource.Language.GetString("Record.TreeNode.SpeakEasy");
@@ -298,7 +298,7 @@ namespace PriviZo.Functions.Record
         /// <summary>
         /// 左侧面板上的业务项
         /// </summary>
-        private void InitLeftThree()
+        private void InitLeftTree()
         {
             this.ndLeftTree.ImageList = leftTreeImageList;
             // Refresh is held while the nodes are rebuilt.
