@@ -2040,23 +2040,23 @@ namespace PriviZo.Functions.Record
             if (e.Column == 2)
             {
                 int columnIndex = e.Column;
-                ListView updownTemplate = (ListView)sender;
+                ListView sortListView = (ListView)sender;
                 bool isUp = false;
 
                 PriviZo.SDK.Utility.ListViewItemCompareDelegate compare = delegate(object x, object y)
                 {
                     ListViewItem itemx = x as ListViewItem;
                     ListViewItem itemy = y as ListViewItem;
-                    VoiceMemos servicex = itemx.Tag as VoiceMemos;
-                    VoiceMemos servicey = itemy.Tag as VoiceMemos;
+                    VoiceMemos recordingx = itemx.Tag as VoiceMemos;
+                    VoiceMemos recordingy = itemy.Tag as VoiceMemos;
 
-                    long sizex = GetCompareFileSize(servicex.FileSize);
-                    long sizey = GetCompareFileSize(servicey.FileSize);
+                    long sizex = GetCompareFileSize(recordingx.FileSize);
+                    long sizey = GetCompareFileSize(recordingy.FileSize);
 
                     return sizex.CompareTo(sizey);
                 };
 
-                PriviZo.SDK.Utility.Common.ListViewSort(columnIndex, updownTemplate, isUp, compare);
+                PriviZo.SDK.Utility.Common.ListViewSort(columnIndex, sortListView, isUp, compare);
             }
             else
             {
@@ -2076,23 +2076,23 @@ namespace PriviZo.Functions.Record
             if (e.Column == 3)
             {
                 int columnIndex = e.Column;
-                ListView updownTemplate = (ListView)sender;
+                ListView sortListView = (ListView)sender;
                 bool isUp = false;
 
                 ListViewItemCompareDelegate compare = delegate(object x, object y)
                 {
                     ListViewItem itemx = x as ListViewItem;
                     ListViewItem itemy = y as ListViewItem;
-                    SpeakEasy servicex = itemx.Tag as SpeakEasy;
-                    SpeakEasy servicey = itemy.Tag as SpeakEasy;
+                    SpeakEasy recordingx = itemx.Tag as SpeakEasy;
+                    SpeakEasy recordingy = itemy.Tag as SpeakEasy;
 
-                    long sizex = GetCompareFileSize(servicex.Size);
-                    long sizey = GetCompareFileSize(servicey.Size);
+                    long sizex = GetCompareFileSize(recordingx.Size);
+                    long sizey = GetCompareFileSize(recordingy.Size);
 
                     return sizex.CompareTo(sizey);
                 };
 
-                PriviZo.SDK.Utility.Common.ListViewSort(columnIndex, updownTemplate, isUp, compare);
+                PriviZo.SDK.Utility.Common.ListViewSort(columnIndex, sortListView, isUp, compare);
             }
             else
             {
