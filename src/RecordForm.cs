@@ -1304,14 +1304,14 @@ namespace PriviZo.Functions.Record
 
                 if (!isContinue)
                 {
-                    bool localeResult = false;
+                    bool downloadResult = false;
                     //文件先下载到产品目录下*.temp
                     string filetempPath = saveFilePathList[i] + ".temp";
                     // Downloading to "<name>.temp" and moving it into place afterwards means an
                     // interrupted transfer never leaves a partial file under the final name, and a
                     // failed download leaves an existing file alone.
-                    localeResult = this.ndMobile.DownFromPhone(filePhoneList[i], filetempPath, DownloadDataTransfer, null);
-                    if (localeResult)
+                    downloadResult = this.ndMobile.DownFromPhone(filePhoneList[i], filetempPath, DownloadDataTransfer, null);
+                    if (downloadResult)
                     {
                         try
                         {
